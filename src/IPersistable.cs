@@ -4,7 +4,6 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
-using EPiServer.DataAbstraction;
 using EPiServer.BaseLibrary;
 using EPiServer.WebParts;
 
@@ -14,8 +13,12 @@ using log4net;
 
 /// <summary>
 /// Lets a factory assign the Guid when an item is first saved.
+/// An object that can set its database id throught this method.
 /// </summary>
 public interface IPersistable
 {
+    /// <summary>
+    /// Receives the id assigned when the object is stored.
+    /// </summary>
     void SetId(object id);
 }

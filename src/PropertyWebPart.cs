@@ -6,8 +6,7 @@ using EPiServer.PlugIn;
 using EPiServer.Core;
 using EPiServer.BaseLibrary;
 
-using EPiServer.WebParts.Admin;
-using EPiServer.WebParts.PropertyControls;
+using EPiServer.WebParts.UI.Admin;
 
 [PageDefinitionTypePlugIn]
 [Serializable]

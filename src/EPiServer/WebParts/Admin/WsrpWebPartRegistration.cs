@@ -5,7 +5,6 @@ using System.Web.UI;
 
 using EPiServer;
 using EPiServer.Core;
-using EPiServer.WebParts.PropertyControls;
 
 namespace EPiServer.WebParts.Admin
 {

@@ -6,7 +6,6 @@ namespace EPiServer.WebParts.WebControls
     using System.Web.UI.WebControls;
     using System.Web.UI.WebControls.WebParts;
 
-    using EPiServer.TemplateEngine.Adaptation;
 
     /// <summary>
     /// ExtendedWebPartManager

@@ -1,6 +1,5 @@
 using EPiServer.BaseLibrary;
 using EPiServer.Implementation.Serialization;
-using EPiServer.ObjectHierarchy;
 using log4net;
 
 namespace EPiServer.WebParts.UI.Admin

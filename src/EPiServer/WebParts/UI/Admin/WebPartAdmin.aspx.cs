@@ -1,5 +1,4 @@
 using System;
-using EPiServer.Security;
 using EPiServer.UI;
 using EPiServer.PlugIn;
 using EPiServer.Web.PageExtensions;

@@ -2,7 +2,6 @@ using System;
 using System.Text;
 using System.Collections.Generic;
 using System.Reflection;
-using EPiServer.Security;
 using EPiServer.UI;
 using EPiServer.UI.WebControls;
 using EPiServer;

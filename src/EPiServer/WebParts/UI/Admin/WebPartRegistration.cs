@@ -1,6 +1,5 @@
 using EPiServer.WebParts.UI.Admin;
 using System.Web;
-using EPiServer.Security;
 using System.Web.UI;
 using System.Web.UI.WebControls.WebParts;
 using System.Reflection;

@@ -1,5 +1,4 @@
 using EPiServer.BaseLibrary;
-using EPiServer.ObjectHierarchy;
 using log4net;
 using System;
 using System.Collections.Generic;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using EPiServer.BaseLibrary;
-using EPiServer.Security;
 
 namespace EPiServer.WebParts.UI.Admin
 {

@@ -1,6 +1,5 @@
 using System;
 using EPiServer.BaseLibrary;
-using EPiServer.Security;
 
 namespace EPiServer.WebParts.UI.Admin
 {
