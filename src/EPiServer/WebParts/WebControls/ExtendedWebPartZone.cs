@@ -213,7 +213,7 @@ namespace EPiServer.WebParts.WebControls
             _customVerbs.Add(_maximizeVerb);
 
             // Solo
-            _soloVerb = new WebPartVerb(VERB_ID_SOLO, Maximize_Click);
+            _soloVerb = new WebPartVerb(VERB_ID_SOLO, Solo_Click);
             _soloVerb.Text = VERB_ID_SOLO;
             _customVerbs.Add(_soloVerb);
         }
@@ -223,8 +223,8 @@ namespace EPiServer.WebParts.WebControls
         #region Maximize
 
         /// <summary>
-        /// Maximize and Solo both move the part into the manager's MaximizedZone, and the chrome is
-        /// reset first so that a minimized part shows its content there.
+        /// Maximize moves the part into the manager's MaximizedZone and Solo into its SoloZone; the
+        /// chrome is reset first so that a minimized part shows its content there.
         /// </summary>
         void Maximize_Click(object sender, WebPartEventArgs e)
         {
@@ -234,6 +234,12 @@ namespace EPiServer.WebParts.WebControls
             }
             e.WebPart.ChromeState = PartChromeState.Normal;
             ExtendedWebPartManager.MaximizedZone.MaximizeWebPart(e.WebPart);
+        }
+
+        void Solo_Click(object sender, WebPartEventArgs e)
+        {
+            e.WebPart.ChromeState = PartChromeState.Normal;
+            ExtendedWebPartManager.SoloZone.MaximizeWebPart(e.WebPart);
         }
 
         #endregion

@@ -93,12 +93,14 @@ namespace EPiServer.WebParts.WebControls
         }
 
         /// <summary>
-        /// The part goes back to the recorded zone and index before the base restore runs and
+        /// The part goes back to the recorded zone, index and size before the base restore runs and
         /// before listeners are told.
         /// </summary>
         protected override void RestoreWebPart(WebPart webPart)
         {
             WebPartManager.MoveWebPart(webPart, RestoreZone, RestoreZoneIndex);
+            webPart.Height = RestoreHeight;
+            webPart.Width = RestoreWidth;
             base.RestoreWebPart(webPart);
 
             OnRestoreMaximized(new WebPartEventArgs(webPart));
@@ -135,7 +137,7 @@ namespace EPiServer.WebParts.WebControls
                     _restoreZone = WebPartManager.Zones[(string)Page.Session["restoreZone"]];
                     _restoreZoneIndex = (int)Page.Session["restoreZoneIndex"];
 
-                    // Height and width are saved here, but RestoreWebPart does not apply them.
+                    // Height and width are saved here and applied again by RestoreWebPart.
                     _restoreHeight = (Unit) Page.Session["restoreHeight"];
                     _restoreWidth = (Unit) Page.Session["restoreWidth"];
                 }
