@@ -49,15 +49,15 @@ namespace EPiServer.UI
     /// </summary>
     public class SystemPageBase : Page
     {
-        private int _requiredAccess;
-        private int _options;
         private bool _isPageLeaveCheckEnabled;
         private SystemMessageContainer _systemMessageContainer;
 
+        /// <summary>
+        /// The host checks the access and runs the page extensions that these flags name; the
+        /// stand-in does neither.
+        /// </summary>
         public SystemPageBase(int requiredAccess, int options)
         {
-            _requiredAccess = requiredAccess;
-            _options = options;
         }
 
         /// <summary>
