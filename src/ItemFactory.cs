@@ -33,14 +33,21 @@ public class ItemFactory<T> where T : IItem, IPersistable
     {
         LogTypeInformation();
         ISession session = Context.Current.Repository.CreateSession();
-        IItem root = GetRoot(session);
-        // Every item related from the root is returned, so the list must hold only T for the copy
-        // into the array to succeed.
-        IList related = session.ListRelationsFrom(root.Id);
+        try
+        {
+            IItem root = GetRoot(session);
+            // Every item related from the root is returned, so the list must hold only T for the
+            // copy into the array to succeed.
+            IList related = session.ListRelationsFrom(root.Id);
 
-        T[] retval = new T[related.Count];
-        related.CopyTo(retval, 0);
-        return retval;
+            T[] retval = new T[related.Count];
+            related.CopyTo(retval, 0);
+            return retval;
+        }
+        finally
+        {
+            session.Close();
+        }
     }
 
     public T Load(string name)
@@ -48,10 +55,17 @@ public class ItemFactory<T> where T : IItem, IPersistable
         LogTypeInformation();
         if (log.IsInfoEnabled) log.Info(string.Format("15.1.1 Loading object '{0}'", name));
         ISession session = Context.Current.Repository.CreateSession();
-        // Items are addressed as root path plus name, for example
-        // "/episerver/portal/webparts/Calendar". Exists relies on a missing path giving null.
-        IItem loaded = session.LoadPath(StoragePath + "/" + name);
-        return (T) loaded;
+        try
+        {
+            // Items are addressed as root path plus name, for example
+            // "/episerver/portal/webparts/Calendar". Exists relies on a missing path giving null.
+            IItem loaded = session.LoadPath(StoragePath + "/" + name);
+            return (T) loaded;
+        }
+        finally
+        {
+            session.Close();
+        }
     }
 
     public bool Exists(string name)

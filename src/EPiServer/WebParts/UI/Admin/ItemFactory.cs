@@ -30,13 +30,20 @@ namespace EPiServer.WebParts.UI.Admin
 
 			//Load Page with the folder name
 			ISession session = Context.Current.Repository.CreateSession();
-			IItem root = GetRoot(session);
-			// Only items related to the root are returned, so an item saved without that relation
-			// never appears here.
-			System.Collections.Generic.IList<T> related = session.RelatedItemsFrom<T>(root.Id);
-			T[] items = new T[related.Count];
-			related.CopyTo(items, 0);
-			return items;
+			try
+			{
+				IItem root = GetRoot(session);
+				// Only items related to the root are returned, so an item saved without that relation
+				// never appears here.
+				System.Collections.Generic.IList<T> related = session.RelatedItemsFrom<T>(root.Id);
+				T[] items = new T[related.Count];
+				related.CopyTo(items, 0);
+				return items;
+			}
+			finally
+			{
+				session.Close();
+			}
 		}
 
 		public T Load(string name)
@@ -51,8 +58,15 @@ namespace EPiServer.WebParts.UI.Admin
 				return null;
 
 			ISession session = Context.Current.Repository.CreateSession();
-			// The cast throws if the node at this path is not of type T.
-			return (T) session.LoadPath(StoragePath + "/" + name);
+			try
+			{
+				// The cast throws if the node at this path is not of type T.
+				return (T) session.LoadPath(StoragePath + "/" + name);
+			}
+			finally
+			{
+				session.Close();
+			}
 		}
 
 		public bool Exists(string name)
