@@ -156,15 +156,15 @@ namespace EPiServer.WebParts.Admin
 
 			if (okay)
 			{
-				BradeZo.Wsrp.V1.Types.PortletDescription[] descriptions = sd.offeredPortlets;
+				BradeZo.Wsrp.V1.Types.PortletDescription[] descriptions = sd.offeredPortlets ?? new BradeZo.Wsrp.V1.Types.PortletDescription[0];
 				foreach (BradeZo.Wsrp.V1.Types.PortletDescription description in descriptions)
 				{
 					DataRow dataRow = dataTable.NewRow();
-					// A missing display name is filled with a placeholder on the shared
-					// description object itself.
-					if (description.displayName == null)
+					// A missing title is filled with a placeholder on the shared description
+					// object itself.
+					if (description.title == null)
 					{
-						description.displayName = new BradeZo.Wsrp.V1.Types.LocalizedString("-", "EN");
+						description.title = new BradeZo.Wsrp.V1.Types.LocalizedString("-", "EN");
 					}
 					dataRow["Name"] = description.title.value;
 					dataRow["PortletHandle"] = description.portletHandle;

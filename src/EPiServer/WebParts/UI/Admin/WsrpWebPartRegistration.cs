@@ -170,13 +170,13 @@ namespace EPiServer.WebParts.UI.Admin
             }
             if (pingResult)
             {
-                PortletDescription[] portlets = serviceDescription.offeredPortlets;
+                PortletDescription[] portlets = serviceDescription.offeredPortlets ?? new PortletDescription[0];
                 foreach (PortletDescription portletDescription in portlets)
                 {
                     DataRow row = portletTable.NewRow();
-                    // The default display name is set on the shared description object, while the
-                    // row uses the title.
-                    if(portletDescription.displayName == null) portletDescription.displayName = new LocalizedString("-", "EN");
+                    // A missing title gets a placeholder on the shared description object, which the
+                    // row then uses.
+                    if(portletDescription.title == null) portletDescription.title = new LocalizedString("-", "EN");
                     row["Name"] = portletDescription.title.value;
                     row["PortletHandle"] = portletDescription.portletHandle;
                     portletTable.Rows.Add(row);
