@@ -84,8 +84,8 @@ namespace EPiServer.WebParts.Admin
         #endregion
 
         /// <summary>
-        /// Cached after one LoadControl call, so ControlPath has to be a user-control path for this
-        /// property. Type names are handled by CreateWebPartControl.
+        /// ControlPath is tried first as a type name, as in CreateWebPartControl, and then loaded
+        /// once as a user-control path. The type is cached.
         /// </summary>
         public Type ControlType
         {
@@ -93,8 +93,9 @@ namespace EPiServer.WebParts.Admin
             {
                 if (_controlType == null)
                 {
-                    Control c = Page.LoadControl(ControlPath);
-                    _controlType = c.GetType();
+                    _controlType = Type.GetType(ControlPath);
+                    if (_controlType == null)
+                        _controlType = Page.LoadControl(ControlPath).GetType();
                 }
                 return _controlType;
             }
@@ -134,7 +135,7 @@ namespace EPiServer.WebParts.Admin
 
         /// <summary>
         /// Each stored parameter whose name equals a public instance property is parsed and
-        /// assigned. Parameters with no matching property are ignored.
+        /// assigned. Parameters with no matching property, or no public setter, are ignored.
         /// </summary>
         protected void SetProperties(Control control)
         {
@@ -142,7 +143,8 @@ namespace EPiServer.WebParts.Admin
             IterateParameters(controlType, delegate(WebPartRegistrationParameter parameter, PropertyInfo property)
                               {
                                   MethodInfo method = property.GetSetMethod();
-                                  method.Invoke(control, new object[] { parameter.GetParsedValue() });
+                                  if (method != null)
+                                      method.Invoke(control, new object[] { parameter.GetParsedValue() });
                                   return true;
                               });
         }
@@ -161,7 +163,7 @@ namespace EPiServer.WebParts.Admin
                              {
                                  MethodInfo method = property.GetGetMethod();
                                  object val = method.Invoke(instance, new object[] {});
-                                 return val.Equals(parameter.GetParsedValue());
+                                 return object.Equals(val, parameter.GetParsedValue());
                              };
 
             if (!IterateParameters(ControlType, matchValues))

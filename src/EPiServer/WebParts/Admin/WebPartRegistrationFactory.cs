@@ -62,11 +62,11 @@ namespace EPiServer.WebParts.Admin
         public static WebPartRegistration Load(string name)
         {
             // A null or empty name yields a fresh, unsaved registration instead of a repository
-            // lookup.
+            // lookup, and a name with no stored registration yields null.
             if (name == null || name == string.Empty)
                 return new WebPartRegistration();
-            else
-                return Create(Factory.Load(name));
+            WebPartRegistrationData registrationData = Factory.Load(name);
+            return registrationData == null ? null : Create(registrationData);
         }
 
         public static bool Exists(string name)

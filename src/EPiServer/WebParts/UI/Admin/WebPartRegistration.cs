@@ -71,8 +71,8 @@ namespace EPiServer.WebParts.UI.Admin
 		}
 
 		/// <summary>
-		/// Loads the control by virtual path once to find its type; this path is always loaded as a
-		/// user control, never as a type name.
+		/// Resolves the control path as a type name, as CreateWebPartControl does, or else loads it
+		/// once as a user control to find its type.
 		/// </summary>
 		public Type ControlType
 		{
@@ -80,9 +80,10 @@ namespace EPiServer.WebParts.UI.Admin
 			{
 				if(_controlType == null)
 				{
-					// Load control and cache the type
-					Control c = Page.LoadControl(this.ControlPath);
-					_controlType = c.GetType();
+					// Resolve type name or load control, and cache the type
+					_controlType = Type.GetType(this.ControlPath);
+					if(_controlType == null)
+						_controlType = Page.LoadControl(this.ControlPath).GetType();
 				}
 				return _controlType;
 			}
@@ -125,9 +126,10 @@ namespace EPiServer.WebParts.UI.Admin
 					{
 						// Get setter method and set property value
 						MethodInfo mi = property.GetSetMethod();
-						// Parameters that match no public instance property are skipped without
-						// error.
-						mi.Invoke(control, new object[] {parameter.GetParsedValue()});
+						// Parameters that match no public instance property, or one without a public
+						// setter, are skipped without error.
+						if(mi != null)
+							mi.Invoke(control, new object[] {parameter.GetParsedValue()});
 						return true;
 					}
 				);
@@ -153,8 +155,8 @@ namespace EPiServer.WebParts.UI.Admin
 					{
 						MethodInfo mi = property.GetGetMethod();
 						object value = mi.Invoke(instance, new object[] {});
-						// A property returning null throws here instead of reporting a mismatch.
-						return value.Equals(parameter.GetParsedValue());
+						// A property returning null matches only a null parsed value.
+						return object.Equals(value, parameter.GetParsedValue());
 					};
 
 			if(!IterateParameters(this.ControlType, verifyPropertyValue))

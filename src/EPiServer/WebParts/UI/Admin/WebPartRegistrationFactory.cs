@@ -47,8 +47,9 @@ namespace EPiServer.WebParts.UI.Admin
 			// values.
 			if(String.IsNullOrEmpty(name))
 				return new WebPartRegistration();
-			// Create throws a null reference when no registration with this name exists.
-			return Create(Factory.Load(name));
+			// A name with no stored registration gives null.
+			WebPartRegistrationData data = Factory.Load(name);
+			return data == null ? null : Create(data);
 		}
 
 		public static bool Exists(string name)
