@@ -16,7 +16,7 @@ namespace EPiServer.WebParts.WebControls
     public class MaximizedWebPartZone : WebPartZone
     {
         /// <summary>
-        /// Restore data lives in Session, so one maximized part per user session is remembered
+        /// Restore data lives in Session, so one maximized part per zone and page is remembered
         /// across requests.
         /// </summary>
         private WebPartZoneBase _restoreZone;
@@ -130,16 +130,16 @@ namespace EPiServer.WebParts.WebControls
         {
             if(_restoreZone==null)
             {
-                if(Page.Session["restoreZone"] != null)
+                if(Page.Session[SessionKey + "restoreZone"] != null)
                 {
                     // The zone is looked up by its stored ID, so that ID must still name a zone on
                     // this page.
-                    _restoreZone = WebPartManager.Zones[(string)Page.Session["restoreZone"]];
-                    _restoreZoneIndex = (int)Page.Session["restoreZoneIndex"];
+                    _restoreZone = WebPartManager.Zones[(string)Page.Session[SessionKey + "restoreZone"]];
+                    _restoreZoneIndex = (int)Page.Session[SessionKey + "restoreZoneIndex"];
 
                     // Height and width are saved here and applied again by RestoreWebPart.
-                    _restoreHeight = (Unit) Page.Session["restoreHeight"];
-                    _restoreWidth = (Unit) Page.Session["restoreWidth"];
+                    _restoreHeight = (Unit) Page.Session[SessionKey + "restoreHeight"];
+                    _restoreWidth = (Unit) Page.Session[SessionKey + "restoreWidth"];
                 }
                 else
                 {
@@ -151,6 +151,15 @@ namespace EPiServer.WebParts.WebControls
                 }
             }
             
+        }
+
+        /// <summary>
+        /// Prefixes the session keys with this zone and page, so restore data recorded on another
+        /// page or by another zone is not used here.
+        /// </summary>
+        private string SessionKey
+        {
+            get { return UniqueID + "|" + Page.Request.RawUrl + "|"; }
         }
 
         private WebPartZone GetFirstZone()
@@ -198,7 +207,7 @@ namespace EPiServer.WebParts.WebControls
             }
             private set
             {
-                Page.Session["restoreZoneIndex"] = value;
+                Page.Session[SessionKey + "restoreZoneIndex"] = value;
             }
         }
 
@@ -213,7 +222,7 @@ namespace EPiServer.WebParts.WebControls
             {
                 // Only the zone ID is stored, because the zone control itself does not live beyond
                 // the request.
-                Page.Session["restoreZone"] = value.ID;
+                Page.Session[SessionKey + "restoreZone"] = value.ID;
             }
         }
 
@@ -226,7 +235,7 @@ namespace EPiServer.WebParts.WebControls
             }
             private set
             {
-                Page.Session["restoreHeight"] = value;
+                Page.Session[SessionKey + "restoreHeight"] = value;
             }
         }
 
@@ -239,7 +248,7 @@ namespace EPiServer.WebParts.WebControls
             }
             private set
             {
-                Page.Session["restoreWidth"] = value;
+                Page.Session[SessionKey + "restoreWidth"] = value;
             }
         }
 
