@@ -249,11 +249,12 @@ namespace EPiServer.WebParts.Admin
                         {
                             // Lists every candidate's assembly-qualified name so the administrator
                             // can enter the exact one.
-                            StringBuilder message = new StringBuilder(Translate("#ambiguoustypename")).Append("<br /></br /><ul>");
+                            StringBuilder message = new StringBuilder(Translate("#ambiguoustypename")).Append("<br /><br /><ul>");
                             foreach (Type type in alternatives)
                             {
                                 message.Append("<li>").Append(type.AssemblyQualifiedName).Append("</li>");
                             }
+                            message.Append("</ul>");
                             pagePrefix.Message = message.ToString();
                         }
                         else

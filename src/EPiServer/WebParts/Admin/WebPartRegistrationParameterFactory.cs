@@ -86,7 +86,7 @@ namespace EPiServer.WebParts.Admin
                 return ValidateUri(input);
             }
             // Types outside the supported four throw instead of being reported as invalid.
-            throw new ArgumentException(string.Format("Type '{0}' is not supported", type.Name));
+            throw new ArgumentException(string.Format("Type '{0}' is not supported", type == null ? null : type.Name));
         }
 
         internal static bool ValidateString(string input)

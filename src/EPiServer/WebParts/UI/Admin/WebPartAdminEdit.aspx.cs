@@ -186,9 +186,9 @@ namespace EPiServer.WebParts.UI.Admin
 
 			string name = nameTextBox.Text.Trim();
 
-			// The duplicate check applies only when inserting; when editing, the name already
-			// exists by definition.
-			if (RegistrationName == null && WebPartRegistrationFactory.Exists(name))
+			// The duplicate check applies only when inserting, which OnLoad chooses by the same test;
+			// when editing, the name already exists by definition.
+			if (string.IsNullOrEmpty(RegistrationName) && WebPartRegistrationFactory.Exists(name))
 			{
 				AddFailedValidator(null, string.Format(Translate("#nameexists"), name));
 			}
@@ -298,11 +298,12 @@ namespace EPiServer.WebParts.UI.Admin
 			}
 			else if (controlTypes.Count > 1)
 			{
-				StringBuilder sb = new StringBuilder(Translate("#ambiguoustypename")).Append("<br /></br /><ul>");
+				StringBuilder sb = new StringBuilder(Translate("#ambiguoustypename")).Append("<br /><br /><ul>");
 				foreach (Type t in controlTypes)
 				{
 					sb.Append("<li>").Append(t.AssemblyQualifiedName).Append("</li>");
 				}
+				sb.Append("</ul>");
 				SystemMessageContainer.Message = sb.ToString();
 			}
 			else

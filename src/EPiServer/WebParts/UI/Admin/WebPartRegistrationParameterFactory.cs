@@ -83,7 +83,7 @@ namespace EPiServer.WebParts.UI.Admin
             param.Name = name;
             param.Value = value;
             // Type.GetType returns null for an unresolved name, which makes GetParsedValue return
-            // null and ValidateValue throw when it reads type.Name.
+            // null and ValidateValue throw its ArgumentException.
             param.Type = Type.GetType(type);
             Save(registrationName, param);
         }
@@ -114,7 +114,7 @@ namespace EPiServer.WebParts.UI.Admin
             if (type == typeof(int)) return ValidateInteger(input);
             if (type == typeof(DateTime)) return ValidateDateTime(input);
             if (type == typeof(Uri)) return ValidateUri(input);
-            throw new ArgumentException(string.Format("Type '{0}' is not supported", type.Name)); 
+            throw new ArgumentException(string.Format("Type '{0}' is not supported", type == null ? null : type.Name)); 
         }
 
         internal static bool ValidateString(string input)
