@@ -90,13 +90,9 @@ namespace EPiServer.WebParts.WebControls
 
             #endregion
 
-            // The custom verbs are copied into a new list, which leaves the shared _customVerbs
-            // list untouched.
-            List<WebPartVerb> vL = new List<WebPartVerb>(_customVerbs);
             // The zone's own verbs are merged with e.Verbs here, before the base call, so the base
             // zone sees the full set.
-            WebPartVerbCollection customVerbs = new WebPartVerbCollection(e.Verbs, vL);
-            e.Verbs = customVerbs;
+            e.Verbs = new WebPartVerbCollection(e.Verbs, _customVerbs);
 
             base.OnCreateVerbs(e);
 
