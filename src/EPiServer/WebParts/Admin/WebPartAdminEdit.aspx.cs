@@ -203,7 +203,7 @@ namespace EPiServer.WebParts.Admin
                     //It's a virtual path
                     try
                     {
-                        Control c = LoadControl(text);
+                        LoadControl(text);
                     }
                     catch 
                     {

@@ -404,7 +404,7 @@ namespace EPiServer.WebParts.UI.Admin
 			WebPartRegistrationForm.Visible = (visible && !wsrpPart);
 			// The two flags are mutually exclusive, so both forms are hidden only when visible is
 			// false.
-			WsrpWebPartRegistrationForm.Visible = (visible && wsrpPart ? true : false);
+			WsrpWebPartRegistrationForm.Visible = (visible && wsrpPart);
 		}
 
 		private void HideForms()
