@@ -94,15 +94,15 @@ namespace EPiServer.WebParts.Admin
 			BradeZo.Wsrp.Consumer.Driver.DefaultPortletKey key = 
 			   (BradeZo.Wsrp.Consumer.Driver.DefaultPortletKey)BradeZo.Wsrp.Consumer.ConsumerContext.ClientPage.Portlets[portlet.WindowId];
 
-            BradeZo.Wsrp.Consumer.IWsrpPortlet w = BradeZo.Wsrp.Consumer.ConsumerContext.ConsumerEnvironment.PortletRegistry[key];
+            BradeZo.Wsrp.Consumer.IWsrpPortlet wsrpPortlet = BradeZo.Wsrp.Consumer.ConsumerContext.ConsumerEnvironment.PortletRegistry[key];
 			
-            if (w == null)
+            if (wsrpPortlet == null)
                 return false;
 
-			if (w.PortletKey.ProducerId != ProducerId)
+			if (wsrpPortlet.PortletKey.ProducerId != ProducerId)
 				return false;
 
-			if (w.PortletKey.PortletHandle != this.PortletHandle)
+			if (wsrpPortlet.PortletKey.PortletHandle != this.PortletHandle)
 				return false;
 
 			return true;
