@@ -59,8 +59,7 @@ public class ItemFactory<T> where T : IItem, IPersistable
         {
             // Items are addressed as root path plus name, for example
             // "/episerver/portal/webparts/Calendar". Exists relies on a missing path giving null.
-            IItem loaded = session.LoadPath(StoragePath + "/" + name);
-            return (T) loaded;
+            return (T) session.LoadPath(StoragePath + "/" + name);
         }
         finally
         {
