@@ -112,7 +112,7 @@ namespace EPiServer.WebParts.WebControls
         {
             _customVerbs = new List<WebPartVerb>();
 
-            // Maximize
+            // Restore
             RestoreMaximizedVerb = new WebPartVerb("restoreMaximized", RestoreMaximized_Click);
             RestoreMaximizedVerb.Text = "Restore";
             _customVerbs.Add(RestoreMaximizedVerb);
